@@ -26,6 +26,23 @@ namespace sqlLite
             var _p = Path.GetDirectoryName(Assembly.GetAssembly(typeof(SQLConnection)).Location);
             _SQLConnection = new SQLiteConnection(string.Format(ConnectionString, _p));
             _SQLConnection.Open();
+            CreateSchema();
+        }
+
+        /// <summary>
+        /// A new database has no tables yet: it gets the schema that ships in this assembly.
+        /// </summary>
+        private void CreateSchema()
+        {
+            using (var tables = new SQLiteCommand("select count(*) from sqlite_master where type = 'table'", _SQLConnection))
+            {
+                if (Convert.ToInt64(tables.ExecuteScalar()) > 0)
+                    return;
+            }
+            using (var reader = new StreamReader(typeof(SQLConnection).Assembly.GetManifestResourceStream("sqlLite.Schema.sql")))
+            {
+                ExecuteNonQuery(reader.ReadToEnd());
+            }
         }
         public SQLiteDataReader ExecuteReader(string query)
         {
