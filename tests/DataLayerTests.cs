@@ -41,7 +41,7 @@ namespace Backend.Tests
             Assert.Contains(_Db.ReadConfigurations(), c => c.ID == config.ID);
             Assert.True(_Db.existConfiguration(config));
 
-            config.Path = "/sync/other";
+            config.Path = "/sync/other" + config.ID;
             config.Schedule = "1111100;09:00 PM";
             _Db.updateConfiguration(config);
             Assert.Equal("1111100;09:00 PM", _Db.getConfiguration(config.ID).Schedule);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Specialized;
+using System.Configuration;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -16,7 +17,7 @@ namespace JalbeNix.ClientService
     
     public static class RestClient
     {
-        private static readonly string baseUrl = "http://cloudhost.example/userservice.asmx?";
+        private static readonly string baseUrl = ConfigurationManager.AppSettings["UserServiceUrl"] ?? "http://cloudhost.example/userservice.asmx?";
 
         public static Credentials GetAWSCredentials(string user)
         {
