@@ -14,12 +14,15 @@ namespace Backend.Tests
     public sealed class StandIns : IDisposable
     {
         public const string User = "sync@example.com", Password = "secret";
+        public const long DriveQuota = 1000000;
         private readonly List<Process> _Processes = new List<Process>();
 
         public StandIns()
         {
             string stubs = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(StandIns).Assembly.Location), "..", "..", "stubs"));
             Start("python3", $"{stubs}/userservice_stub.py --port 58765 --user {User} --password {Password}", 58765);
+            Start("python3", $"{stubs}/drive_stub.py --port 58767 --quota {DriveQuota}", 58767);
+            Process.Start(new ProcessStartInfo("bash", $"{stubs}/returning_drive_user.sh") { UseShellExecute = false }).WaitForExit();
         }
 
         private void Start(string program, string arguments, int port)

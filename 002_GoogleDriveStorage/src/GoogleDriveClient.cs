@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
 using System.Threading;
 using Google.Apis.Auth.OAuth2;
@@ -212,6 +213,8 @@ namespace GoogleDriveStorage
                 {
                     HttpClientInitializer = credential,
                     ApplicationName = ApplicationName,
+                    // Unset, Google's own address is used.
+                    BaseUri = ConfigurationManager.AppSettings["GoogleDriveBaseUri"],
                 });
             }
         }
@@ -253,6 +256,13 @@ namespace GoogleDriveStorage
                 var di = new DirectoryInfo(folderSync);
                 string containerFolderSync = FindFolder(di.Name, creatorFolder);
                 creatorFolder = string.IsNullOrEmpty(containerFolderSync) ? uploadFolder(di.Name, creatorFolder) : containerFolderSync;
+            }
+
+            // With no sync folder, the file's own folder stands for it, so the file lands in the
+            // machine folder.
+            if (string.IsNullOrEmpty(folderSync))
+            {
+                folderSync = path.Substring(0, path.Length - Path.GetFileName(path).Length);
             }
 
             // add slash at the end of folderSync
