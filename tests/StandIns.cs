@@ -15,6 +15,7 @@ namespace Backend.Tests
     {
         public const string User = "sync@example.com", Password = "secret";
         public const long DriveQuota = 1000000;
+        public const string S3 = "http://127.0.0.1:58766";
         private readonly List<Process> _Processes = new List<Process>();
 
         public StandIns()
@@ -23,6 +24,8 @@ namespace Backend.Tests
             Start("python3", $"{stubs}/userservice_stub.py --port 58765 --user {User} --password {Password}", 58765);
             Start("python3", $"{stubs}/drive_stub.py --port 58767 --quota {DriveQuota}", 58767);
             Process.Start(new ProcessStartInfo("bash", $"{stubs}/returning_drive_user.sh") { UseShellExecute = false }).WaitForExit();
+            Start("moto_server", "-H 127.0.0.1 -p 58766", 58766);
+            Environment.SetEnvironmentVariable("AWS_ENDPOINT_URL_S3", S3);
         }
 
         private void Start(string program, string arguments, int port)

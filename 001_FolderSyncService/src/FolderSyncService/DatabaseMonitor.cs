@@ -98,6 +98,30 @@ namespace FolderSyncService
             });
         }
 
+        /// <summary>
+        /// Starts a monitor, with a full sync of its folder, for each user that has none yet, and
+        /// hands each known user's monitor its configuration again.
+        /// </summary>
+        protected override void ExecuteJob()
+        {
+            foreach (var config in new gestorDB().ReadConfigurations())
+            {
+                var schedule = ParseSchedule(config.Schedule);
+                ScheduleMonitor scheduleMonitor;
+                if (!_ScheduleMonitorByUser.TryGetValue(config.User, out scheduleMonitor))
+                {
+                    scheduleMonitor = new ScheduleMonitor(config, schedule);
+                    _ScheduleMonitorByUser.Add(config.User, scheduleMonitor);
+                    new Thread(scheduleMonitor.Start) { Name = "Schedule monitor " + config.User, IsBackground = true }.Start();
+                    PerformFullSyncTask(config.Path, config.ID, scheduleMonitor);
+                }
+                else if (scheduleMonitor.UpdateConfiguration(config, schedule))
+                {
+                    PerformFullSyncTask(config.Path, config.ID, scheduleMonitor);
+                }
+            }
+        }
+
         public override void Hint()
         {
             foreach (var scheduleMonitor in _ScheduleMonitorByUser)

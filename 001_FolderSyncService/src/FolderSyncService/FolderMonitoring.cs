@@ -29,9 +29,8 @@ namespace FolderSyncService
             _Watcher.Filter = "*.*";
             _Watcher.Path = folder;
             _Watcher.IncludeSubdirectories = true;
-            // Only LastWrite changes are raised as Changed; creations and deletions are raised on
-            // their own.
-            _Watcher.NotifyFilter = NotifyFilters.LastWrite;
+            // LastWrite changes are raised as Changed; FileName raises creations and deletions.
+            _Watcher.NotifyFilter = NotifyFilters.LastWrite | NotifyFilters.FileName;
             _Watcher.Created += OnCreated;
             _Watcher.Deleted += OnDelete;
             _Watcher.Changed += OnUpdate;

@@ -29,6 +29,7 @@ namespace JalbeNix.Common
     public enum FileStatus
     {
         Uploading = 0,
-        Uploaded = 1
+        Uploaded = 1,
+        Failed = 2
     }
 }
