@@ -5,8 +5,6 @@ using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
-using SharpShell.Attributes;
-using SharpShell.Diagnostics;
 using SharpShell.Interop;
 using SharpShell.SharpIconOverlayHandler;
 using StringComparer = System.StringComparer;

@@ -1,0 +1,57 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.Serialization.Formatters.Binary;
+using IconOverlayHandler;
+using JalbeNix.Common;
+using SharpShell.Interop;
+using Xunit;
+
+namespace Backend.Tests
+{
+    public class OverlayTests
+    {
+        private readonly SyncFolderIconOverlayHandler _Handler = new SyncFolderIconOverlayHandler();
+        private readonly string _Folder = SyncServiceTests.NewFolder();
+
+        private bool HasOverlay(string name)
+        {
+            string path = Path.Combine(_Folder, name);
+            int priority;
+            return _Handler.GetOverlayFor(path, (FILE_ATTRIBUTE)File.GetAttributes(path), out priority) != null;
+        }
+
+        private void Write(string name)
+        {
+            File.WriteAllText(Path.Combine(_Folder, name), name);
+        }
+
+        [Fact]
+        public void SyncedFilesGetTheOverlayAndPendingFilesNone()
+        {
+            Write("synced.txt");
+            Assert.False(HasOverlay("synced.txt"));
+
+            Write("pending.txt");
+            Directory.CreateDirectory(Path.Combine(_Folder, "sub"));
+            Helper.AddPendingFile(Path.Combine(_Folder, "pending.txt"));
+            Assert.True(HasOverlay("synced.txt"));
+            Assert.False(HasOverlay("pending.txt"));
+            Assert.False(HasOverlay(Constants.MetadataFile));
+            Assert.False(HasOverlay("sub"));
+        }
+
+        [Fact]
+        public void AListOfAnotherTypeIsNotTakenForTheList()
+        {
+            Write("a.txt");
+            using (var stream = File.Create(Path.Combine(_Folder, Constants.MetadataFile)))
+                new BinaryFormatter().Serialize(stream, new[] { Path.Combine(_Folder, "b.txt") });
+            Assert.False(HasOverlay("a.txt"));
+
+            // A type the list may not hold is refused while read: no file counts as pending.
+            using (var stream = File.Create(Path.Combine(_Folder, Constants.MetadataFile)))
+                new BinaryFormatter().Serialize(stream, new List<int> { 1 });
+            Assert.True(HasOverlay("a.txt"));
+        }
+    }
+}
