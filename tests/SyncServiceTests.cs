@@ -28,7 +28,9 @@ namespace Backend.Tests
 
             public RunningService()
             {
-                // The service starts a monitor for every configuration: only these are left.
+                // The service starts a monitor for every configuration: only these are left, in a
+                // database that gestorDB has made.
+                _Db.ReadConfigurations();
                 string folder = Path.GetDirectoryName(typeof(gestorDB).Assembly.Location);
                 using (var connection = new SQLiteConnection(string.Format("Data Source={0}\\UCloud.sqlite", folder)))
                 {
