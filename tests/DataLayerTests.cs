@@ -136,10 +136,8 @@ namespace Backend.Tests
             _Db.creadeSchedule(new List<ScheduleClass> { new ScheduleClass { Day = "1111100", Hour = "09:00 PM", IdConfig = config.ID } });
             _Db.updateSchedule(new List<ScheduleClass> { new ScheduleClass { Day = "0000011", Hour = "07:30 AM", IdConfig = config.ID } });
 
-            string folder = Path.GetDirectoryName(typeof(gestorDB).Assembly.Location);
-            using (var connection = new SQLiteConnection(string.Format("Data Source={0}\\UCloud.sqlite", folder)))
+            using (var connection = OpenDatabase())
             {
-                connection.Open();
                 var command = new SQLiteCommand("select Day, Hour from Schedule where idConfig = @id", connection);
                 command.Parameters.AddWithValue("@id", config.ID);
                 using (var reader = command.ExecuteReader())
@@ -162,6 +160,17 @@ namespace Backend.Tests
 
             Helper.RemovePendingFile(a);
             Assert.Equal(new[] { b }, ReadPendingFiles(folder));
+        }
+
+        /// <summary>
+        /// The database gestorDB uses, opened as sqlLite opens it, for what gestorDB can't read back.
+        /// </summary>
+        internal static SQLiteConnection OpenDatabase()
+        {
+            string folder = Path.GetDirectoryName(typeof(gestorDB).Assembly.Location);
+            var connection = new SQLiteConnection(string.Format("Data Source={0}\\UCloud.sqlite", folder));
+            connection.Open();
+            return connection;
         }
 
         internal static List<string> ReadPendingFiles(string folder)

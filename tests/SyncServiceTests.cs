@@ -31,10 +31,8 @@ namespace Backend.Tests
                 // The service starts a monitor for every configuration: only these are left, in a
                 // database that gestorDB has made.
                 _Db.ReadConfigurations();
-                string folder = Path.GetDirectoryName(typeof(gestorDB).Assembly.Location);
-                using (var connection = new SQLiteConnection(string.Format("Data Source={0}\\UCloud.sqlite", folder)))
+                using (var connection = DataLayerTests.OpenDatabase())
                 {
-                    connection.Open();
                     new SQLiteCommand("delete from Configuration", connection).ExecuteNonQuery();
                 }
                 Synced = Configure(StandIns.User, StandIns.Password, "");
