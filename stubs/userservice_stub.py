@@ -1,7 +1,7 @@
 #!/usr/bin/env python3
 """Stand-in for the product's user web service (userservice.asmx), which can't be had here.
 
-It knows one user, the one it is started with, and answers on 127.0.0.1:
+It knows the users it is started with (--user may be given more than once), with one password, and answers on 127.0.0.1:
   POST ...?getCredential/   form username, password -> JSON storage credentials for the local S3 stand-in
                                                          (moto_server), or an empty answer
   POST (SOAP) LoginUser     username, password      -> LoginUserResult holding {"email": ...}, or empty
@@ -14,7 +14,7 @@ from xml.sax.saxutils import escape, unescape
 
 parser = argparse.ArgumentParser()
 parser.add_argument("--port", type=int, required=True)
-parser.add_argument("--user", required=True)
+parser.add_argument("--user", required=True, action="append")
 parser.add_argument("--password", required=True)
 parser.add_argument("--bucket", default="ucloud-files")
 args = parser.parse_args()
@@ -24,7 +24,7 @@ credentials = {"AwsAccessKey": "AK" + uuid.uuid4().hex[:18].upper(), "AwsSecretK
 
 
 def signed_in(username, password):
-    return username == args.user and password == args.password
+    return username in args.user and password == args.password
 
 
 class Handler(BaseHTTPRequestHandler):

@@ -43,7 +43,7 @@ namespace Backend.Tests
                 ScheduledFile = PendingFile(Scheduled, "c.txt");
                 Refused = Configure(Guid.NewGuid() + "@example.com", "wrong", "");
                 RefusedFile = PendingFile(Refused, "d.txt");
-                Moving = Configure(Guid.NewGuid() + "@example.com", "wrong", "");
+                Moving = Configure(StandIns.SecondUser, StandIns.Password, "");
                 new FolderSyncService.FolderSyncService().DebugStart();
             }
 
@@ -55,7 +55,7 @@ namespace Backend.Tests
                 return config;
             }
 
-            private FileClass PendingFile(ConfigurationClass config, string name)
+            internal FileClass PendingFile(ConfigurationClass config, string name)
             {
                 var file = DataLayerTests.NewFile(config, name, DateTime.Now.Ticks.ToString());
                 Directory.CreateDirectory(Path.GetDirectoryName(file.FullPath));
@@ -148,14 +148,16 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void AChangedPathRebuildsTheMonitor()
+        public void AChangedPathRebuildsTheMonitorAndSyncsTheNewFolder()
         {
             var moving = _Service.Moving;
             WaitFor(() => DeletedFileLeavesTheDatabase(moving));
             string oldPath = moving.Path;
             moving.Path = NewFolder();
+            var movedFile = _Service.PendingFile(moving, "e.txt");
             _Db.updateConfiguration(moving);
             WaitFor(() => DeletedFileLeavesTheDatabase(moving));
+            WaitFor(() => _Db.IsFileStatusComplete(movedFile.FullPath));
 
             moving.Path = oldPath;
             Assert.False(DeletedFileLeavesTheDatabase(moving));

@@ -48,7 +48,8 @@ namespace FolderSyncService
         {
             // The watcher and queue are rebuilt only when the schedule or the path (compared
             // ignoring case) changed; _ConfigureHandle wakes Start so it works out a new wait.
-            if (!AreTheSame(schedule, _Schedule) || !string.Equals(_MonitoringPath, config.Path, StringComparison.CurrentCultureIgnoreCase))
+            bool pathChanged = !string.Equals(_MonitoringPath, config.Path, StringComparison.CurrentCultureIgnoreCase);
+            if (!AreTheSame(schedule, _Schedule) || pathChanged)
             {
                 _FolderMonitoring.Dispose();
                 _SyncFilesQueue.Stop();
@@ -56,8 +57,7 @@ namespace FolderSyncService
                 Init(config, schedule);
                 _ConfigureHandle.Set();
             }
-            // Compares against the path Init has just stored, so after a rebuild this gives false.
-            return !string.Equals(_MonitoringPath, config.Path, StringComparison.CurrentCultureIgnoreCase);
+            return pathChanged;
         }
 
         /// <summary>
