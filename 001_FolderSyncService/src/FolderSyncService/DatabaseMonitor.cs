@@ -130,6 +130,15 @@ namespace FolderSyncService
             }
         }
 
+        public override void Stop()
+        {
+            foreach (var scheduleMonitor in _ScheduleMonitorByUser)
+            {
+                scheduleMonitor.Value.Stop();
+            }
+            base.Stop();
+        }
+
         /// <summary>
         /// Recursively records files under the directory: new files are inserted, files whose write
         /// time differs are updated, and both are added to the pending set. A missing directory is
