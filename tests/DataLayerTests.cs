@@ -146,6 +146,8 @@ namespace Backend.Tests
                     Assert.Equal("0000011 07:30 AM", reader.GetString(0) + " " + reader.GetString(1));
                 }
             }
+            Assert.True(_Db.exisSchedule(config.ID.ToString()));
+            Assert.False(_Db.exisSchedule(NewConfiguration().ID.ToString()));
         }
 
         [Fact]

@@ -466,7 +466,7 @@ namespace sqlLite
             bool res = false;
             try
             {
-                string stm = string.Format("select * from Configuration where idConfig = '{0}'", Escape(localSchedule));
+                string stm = string.Format("select * from Schedule where idConfig = '{0}'", Escape(localSchedule));
 
                 using (SQLConnection sql_con = new SQLConnection())
                 {
