@@ -4,7 +4,7 @@
 Serves, on 127.0.0.1, the calls that GoogleDriveClient's requests make, keeping what it is given in memory:
   GET   /drive/v3/files?q='<id>' in parents&fields=...   files.list (parent "root" for the drive's top)
   POST  /drive/v3/files                                  files.create of a folder (metadata only)
-  POST  /upload/drive/v3/files?uploadType=resumable      files.create of a file, then PUT of its content
+  POST  /upload/drive/v3/files?uploadType=resumable      files.create of a file, then PUTs of its content
   PATCH /upload/drive/v3/files/<id>?uploadType=resumable files.update of a file, then PUT of its content
   PATCH /drive/v3/files/<id>                             files.update of metadata only (e.g. trashed)
   GET   /drive/v3/files/<id>?alt=media                   files.get of the content
@@ -84,18 +84,28 @@ class Handler(BaseHTTPRequestHandler):
 
     def start_session(self, item, query):
         session = uuid.uuid4().hex
-        sessions[session] = (item, query.get("fields"))
+        sessions[session] = (item, query.get("fields"), b"")
         self.send_response(200)
         self.send_header("Location", "http://127.0.0.1:%d/upload/drive/v3/files?uploadType=resumable&upload_id=%s" % (args.port, session))
         self.send_header("Content-Length", "0")
         self.end_headers()
 
     def do_PUT(self):
+        """One chunk of the content: "Content-Range: bytes 0-9/20" (or ".../*") for a part, the last one names the size."""
         path, query = self.route()
-        item, fields = sessions.pop(query.get("upload_id"), (None, None))
-        if item is None:
+        session = query.get("upload_id")
+        if session not in sessions:
             return self.send_error(404)
-        data = self.body()
+        item, fields, data = sessions[session]
+        data += self.body()
+        total = re.match(r"bytes [^/]*/(\S+)", self.headers.get("Content-Range", "bytes */%d" % len(data))).group(1)
+        if total != str(len(data)):
+            sessions[session] = (item, fields, data)
+            self.send_response(308)
+            self.send_header("Range", "bytes=0-%d" % (len(data) - 1))
+            self.send_header("Content-Length", "0")
+            return self.end_headers()
+        del sessions[session]
         item["size"] = str(len(data))
         if "." in item["name"]:
             item["fileExtension"] = item["name"].rsplit(".", 1)[1]
