@@ -46,6 +46,10 @@ namespace Backend.Tests
             _Db.updateConfiguration(config);
             Assert.Equal("1111100;09:00 PM", _Db.getConfiguration(config.ID).Schedule);
             Assert.Single(_Db.getIdConfigsForFiles(config.ID));
+
+            _Db.deleteConfig(config.ID.ToString());
+            Assert.Equal(0, _Db.getConfiguration(config.ID).ID);
+            Assert.Equal(0, _Db.getIdConfig(config));
         }
 
         [Fact]

@@ -449,7 +449,9 @@ namespace sqlLite
                 {
                     sql_con.ExecuteNonQuery(stm);
                 }
-            }catch(Exception ex) { }
+            }catch(Exception ex) {
+                log.Instance.Warning("DeleteFile: ", ex.Message);
+            }
         }
 
         public void Dispose()
@@ -578,7 +580,7 @@ namespace sqlLite
         {
             try
             {
-                string stm = string.Format("delete from FilesIni where ID='{0}'", Escape(p));
+                string stm = string.Format("delete from Configuration where ID='{0}'", Escape(p));
 
                 using (SQLConnection sql_con = new SQLConnection())
                 {
@@ -846,7 +848,7 @@ namespace sqlLite
                 
             }
             
-            return file.ID;
+            return file == null ? 0 : file.ID;
         }
 
         public List<ConfigurationClass> getIdConfigsForFiles(int idConfig)
@@ -906,6 +908,7 @@ namespace sqlLite
 
             catch (Exception ex)
             {
+                log.Instance.Warning("existConfiguration: ", ex.Message);
             }
 
             return false;
@@ -956,6 +959,7 @@ namespace sqlLite
             }
             catch (Exception ex)
             {
+                log.Instance.Warning("getToken: ", ex.Message);
             }
             return tokenValue;
         }

@@ -46,8 +46,10 @@ namespace sqlLite
         }
         public SQLiteDataReader ExecuteReader(string query)
         {
-            // Each call replaces the stored command and reader without disposing the previous
-            // ones; only the last pair is released by Dispose.
+            // Each call releases the previous command and reader before it replaces them; Dispose
+            // releases the last pair.
+            if (_SQLReader != null) _SQLReader.Dispose();
+            if (_SQLCommand != null) _SQLCommand.Dispose();
             _SQLCommand = new SQLiteCommand(query, _SQLConnection);
             _SQLReader = _SQLCommand.ExecuteReader();
             // The reader stays tied to the open connection, so it is only usable until this object
@@ -57,6 +59,8 @@ namespace sqlLite
 
         public int ExecuteNonQuery(string query)
         {
+            if (_SQLReader != null) _SQLReader.Dispose();
+            if (_SQLCommand != null) _SQLCommand.Dispose();
             _SQLCommand = new SQLiteCommand(query, _SQLConnection);
             return _SQLCommand.ExecuteNonQuery();
         }
