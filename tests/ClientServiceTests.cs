@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using JalbeNix.ClientService;
 using Newtonsoft.Json.Linq;
 using sqlLite;
@@ -19,6 +21,27 @@ namespace Backend.Tests
 
             var stranger = DataLayerTests.NewConfiguration(password: "wrong");
             Assert.Null(RestClient.GetAWSCredentials(stranger.User));
+        }
+
+        [Fact]
+        public void ThePasswordIsNotSentInTheClearToAnotherMachine()
+        {
+            string config = Path.GetTempFileName();
+            File.WriteAllText(config, "<configuration><appSettings><add key=\"UserServiceUrl\" value=\"http://cloudhost.example/userservice.asmx?\" /></appSettings></configuration>");
+            var domain = AppDomain.CreateDomain("remote user service", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
+            try
+            {
+                Assert.Throws<InvalidOperationException>(() => domain.DoCallBack(AskForCredentials));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        private static void AskForCredentials()
+        {
+            RestClient.GetAWSCredentials(StandIns.User);
         }
 
         [Fact]

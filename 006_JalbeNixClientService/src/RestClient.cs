@@ -17,12 +17,22 @@ namespace JalbeNix.ClientService
     
     public static class RestClient
     {
-        private static readonly string baseUrl = ConfigurationManager.AppSettings["UserServiceUrl"] ?? "http://cloudhost.example/userservice.asmx?";
+        private static readonly string baseUrl = ConfigurationManager.AppSettings["UserServiceUrl"] ?? "https://cloudhost.example/userservice.asmx?";
+
+        /// <summary>
+        /// The password goes only over https, or to a service on this machine.
+        /// </summary>
+        private static void CheckTransport(Uri address)
+        {
+            if (address.Scheme != Uri.UriSchemeHttps && !address.IsLoopback)
+                throw new InvalidOperationException(string.Format("{0} is not https: the password is not sent to it.", address));
+        }
 
         public static Credentials GetAWSCredentials(string user)
         {
            
             string rest = string.Format("{0}getCredential/", baseUrl);
+            CheckTransport(new Uri(rest));
             string data = string.Empty;
             gestorDB db = new gestorDB();
             ConfigurationClass config = db.readConfiguration(user);
@@ -54,6 +64,7 @@ namespace JalbeNix.ClientService
             try
             {
                 UserServiceSoapClient ws = new UserServiceSoapClient("UserServiceSoap");
+                CheckTransport(ws.Endpoint.Address.Uri);
                 results = ws.LoginUser(username, password);
                 Usuario userResult = JsonConvert.DeserializeObject<Usuario>(results);
                 if (!String.IsNullOrEmpty(userResult.email)) return userResult;
@@ -91,10 +102,10 @@ namespace JalbeNix.ClientService
             json.Append(addString(item.Extension, "setExtencion"));//extension
             json.Append(addString(item.Size.ToString(), "ownSize"));
             json.Append(addString(item.initiateDate, "ownFileCreated"));
-            json.Append(addString(item.FullPath.Replace("\\","\\\\"), "ownFolder"));//ruta
+            json.Append(addString(item.FullPath, "ownFolder"));//ruta
             json.Append(addString(item.LastModified, "ownFileUpdate"));
             json.Append(addString(System.Environment.MachineName, "ownComputerName"));
-            json.Append(addString(System.Net.Dns.GetHostEntry(System.Net.Dns.GetHostName()).AddressList.FirstOrDefault(ip => ip.AddressFamily == AddressFamily.InterNetwork).ToString(), "ownIpAddress"));
+            json.Append(addString(System.Net.Dns.GetHostEntry(System.Net.Dns.GetHostName()).AddressList.FirstOrDefault(ip => ip.AddressFamily == AddressFamily.InterNetwork)?.ToString(), "ownIpAddress"));
             json.Append(addString(userId.ToString(), "ownUserid"));
             json.Append(addString("pc" , "ownDeviceDetails"));//Platform
             json.Append(addString(username, "UserName"));
@@ -109,7 +120,7 @@ namespace JalbeNix.ClientService
             string json = "";
             try
             {
-                json = string.Format("\"{0}\": \"{1}\",", name, data);
+                json = string.Format("\"{0}\": {1},", name, JsonConvert.ToString(data ?? string.Empty));
                 log.Instance.Warning(data, string.Format("{0}: {1}", name, data));
             }
             catch (Exception)
