@@ -2,13 +2,15 @@
 """Stand-in for Google's Drive v3 REST server, which can't be reached here.
 
 Serves, on 127.0.0.1, the calls that GoogleDriveClient's requests make, keeping what it is given in memory:
-  GET   /drive/v3/files?q='<id>' in parents&fields=...   files.list (parent "root" for the drive's top)
+  GET   /drive/v3/files?q='<id>' in parents&fields=...   files.list (parent "root" for the drive's top), 100 a page
+                                                         unless pageSize says otherwise, the next from pageToken
   POST  /drive/v3/files                                  files.create of a folder (metadata only)
   POST  /upload/drive/v3/files?uploadType=resumable      files.create of a file, then PUTs of its content
   PATCH /upload/drive/v3/files/<id>?uploadType=resumable files.update of a file, then PUT of its content
   PATCH /drive/v3/files/<id>                             files.update of metadata only (e.g. trashed)
-  GET   /drive/v3/files/<id>?alt=media                   files.get of the content
-  GET   /drive/v3/about?fields=storageQuota              the quota it was started with, usage from the files
+  GET   /drive/v3/files/<id>?alt=media                   files.get of the content; Google Docs types have none (403)
+  GET   /drive/v3/about?fields=storageQuota              the quota it was started with, usage from the files;
+                                                         content that would pass the quota is refused (403)
 Point the client at it with the GoogleDriveBaseUri setting: http://127.0.0.1:PORT/drive/v3/
 Usage: drive_stub.py --port 8767 [--quota 1000000]
 """
@@ -51,11 +53,17 @@ class Handler(BaseHTTPRequestHandler):
         if path.endswith("/files"):
             parent = re.match(r"'(.*)' in parents", query.get("q", "")).group(1)
             found = [view(f, query.get("fields")) for f in files.values() if parent in f["parents"]]
-            return self.reply({"kind": "drive#fileList", "files": found})
+            start, size = int(query.get("pageToken", 0)), int(query.get("pageSize", 100))
+            page = {"kind": "drive#fileList", "files": found[start:start + size]}
+            if start + size < len(found):
+                page["nextPageToken"] = str(start + size)
+            return self.reply(page)
         file_id = path.rsplit("/", 1)[1]
         if file_id not in files:
             return self.send_error(404)
         if query.get("alt") == "media":
+            if files[file_id]["mimeType"].startswith("application/vnd.google-apps."):
+                return self.error(403, "fileNotDownloadable", "Only files with binary content can be downloaded.")
             return self.reply(contents.get(file_id, b""), "application/octet-stream")
         self.reply(view(files[file_id], query.get("fields")))
 
@@ -106,6 +114,8 @@ class Handler(BaseHTTPRequestHandler):
             self.send_header("Content-Length", "0")
             return self.end_headers()
         del sessions[session]
+        if sum(len(c) for i, c in contents.items() if i != item["id"]) + len(data) > args.quota:
+            return self.error(403, "storageQuotaExceeded", "The user's Drive storage quota has been exceeded.")
         item["size"] = str(len(data))
         if "." in item["name"]:
             item["fileExtension"] = item["name"].rsplit(".", 1)[1]
@@ -113,9 +123,13 @@ class Handler(BaseHTTPRequestHandler):
         files[item["id"]], contents[item["id"]] = item, data
         self.reply(view(item, fields))
 
-    def reply(self, answer, content_type="application/json; charset=UTF-8"):
+    def error(self, code, reason, message):
+        """An error in the form Google's servers give it."""
+        self.reply({"error": {"code": code, "message": message, "errors": [{"domain": "global", "reason": reason, "message": message}]}}, status=code)
+
+    def reply(self, answer, content_type="application/json; charset=UTF-8", status=200):
         data = answer if isinstance(answer, bytes) else json.dumps(answer).encode("utf-8")
-        self.send_response(200)
+        self.send_response(status)
         self.send_header("Content-Type", content_type)
         self.send_header("Content-Length", str(len(data)))
         self.end_headers()

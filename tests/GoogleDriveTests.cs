@@ -49,6 +49,47 @@ namespace Backend.Tests
             Assert.Equal(13, Child(sync.Id, "a.txt").Size);
         }
 
+        private void CreateOnDrive(string parentId, string name, string mimeType)
+        {
+            using (var web = new WebClient())
+            {
+                web.UploadString("http://127.0.0.1:58767/drive/v3/files", $"{{\"name\": \"{name}\", \"mimeType\": \"{mimeType}\", \"parents\": [\"{parentId}\"]}}");
+            }
+        }
+
+        [Fact]
+        public void AFolderWithMoreThanOnePageOfChildrenIsReadWhole()
+        {
+            _Client.uploadFile(_SyncFolder + "\\a.txt", _SyncFolder);
+            var sync = Child(Child("", Environment.MachineName).Id, _SyncName);
+            for (int i = 0; i < 100; i++)
+                CreateOnDrive(sync.Id, "filler" + i, "text/plain");
+            _Client.uploadFile(_SyncFolder + "\\sub\\b.txt", _SyncFolder);
+            _Client.uploadFile(_SyncFolder + "\\sub\\b.txt", _SyncFolder);
+            Assert.Equal(102, _Client.getListFiles(sync.Id).Count);
+            Assert.Single(_Client.getListFiles(sync.Id).Cast<DriveFile>(), f => f.Name == "sub");
+        }
+
+        [Fact]
+        public void UploadsPastTheQuotaFail()
+        {
+            UploadSyncFolder();
+            File.WriteAllBytes(_SyncFolder + "\\a.txt", new byte[StandIns.DriveQuota]);
+            Assert.Throws<IOException>(() => _Client.uploadFile(_SyncFolder + "\\a.txt", _SyncFolder));
+            File.WriteAllBytes(_SyncFolder + "\\big.txt", new byte[StandIns.DriveQuota]);
+            Assert.Throws<IOException>(() => _Client.uploadFile(_SyncFolder + "\\big.txt", _SyncFolder));
+        }
+
+        [Fact]
+        public void AFileWithNoContentToDownloadIsNotWritten()
+        {
+            var sync = UploadSyncFolder();
+            CreateOnDrive(sync.Id, "notes", "application/vnd.google-apps.document");
+            string target = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+            Assert.Throws<IOException>(() => _Client.download(Child(sync.Id, "notes"), target));
+            Assert.False(File.Exists(Path.Combine(target, "notes")));
+        }
+
         [Fact]
         public void AFileWithNoSyncFolderLandsInTheMachineFolder()
         {

@@ -75,7 +75,11 @@ namespace GoogleDriveStorage
                 // changed.
                 var update = service.Files.Update(body, id, stream, body.MimeType);
                 update.ResponseReceived += UpdateFile_ResponseReceived;
-                update.Upload();
+                var progress = update.Upload();
+                if (progress.Status != UploadStatus.Completed)
+                {
+                    throw new IOException($"{fileInfo.Name} was not updated.", progress.Exception);
+                }
             }
         }
 
@@ -109,11 +113,10 @@ namespace GoogleDriveStorage
 
             listRequest.Fields = "nextPageToken, files(id, name, parents, mimeType, trashed, size, fileExtension, fullFileExtension)";
             // An empty path lists the drive root. Otherwise path must be a folder id, not a name.
-            // Only the first page of results is read, because nextPageToken is requested but never
-            // followed.
+            // Every page of results is read.
             listRequest.Q = $"'{(string.IsNullOrEmpty(path) ? "root" : path)}' in parents";
             // List files.
-            IList<Google.Apis.Drive.v3.Data.File> lst = listRequest.Execute().Files;
+            IList<Google.Apis.Drive.v3.Data.File> lst = ExecuteAllPages(listRequest);
 
             if (lst != null && lst.Count > 0)
             {
@@ -151,7 +154,7 @@ namespace GoogleDriveStorage
             listRequest.Fields = "nextPageToken, files(id, name, parents)";
             listRequest.Q = $"'{(string.IsNullOrEmpty(path) ? "root" : path)}' in parents";
             // List files.
-            IList<Google.Apis.Drive.v3.Data.File> lst = listRequest.Execute().Files;
+            IList<Google.Apis.Drive.v3.Data.File> lst = ExecuteAllPages(listRequest);
 
             if (lst != null && lst.Count > 0)
             {
@@ -328,7 +331,7 @@ namespace GoogleDriveStorage
             // Unlike FindFolder, this matches any item type by exact name and takes the first hit,
             // so a folder with the same name would be returned as a file.
             listRequest.Q = $"'{(string.IsNullOrEmpty(idfolderparent) ? "root" : idfolderparent)}' in parents";
-            var lst = listRequest.Execute().Files;
+            var lst = ExecuteAllPages(listRequest);
 
             if (lst != null && lst.Count > 0)
             {
@@ -345,6 +348,24 @@ namespace GoogleDriveStorage
         }
 
         /// <summary>
+        /// Executes the list request for every page of results and gives them all.
+        /// </summary>
+        private static IList<File> ExecuteAllPages(FilesResource.ListRequest listRequest)
+        {
+            var all = new List<File>();
+            do
+            {
+                var page = listRequest.Execute();
+                if (page.Files != null)
+                {
+                    all.AddRange(page.Files);
+                }
+                listRequest.PageToken = page.NextPageToken;
+            } while (!string.IsNullOrEmpty(listRequest.PageToken));
+            return all;
+        }
+
+        /// <summary>
         /// The FindFolder.
         /// </summary>
         /// <param name="folderName">The folderName<see cref="string"/>.</param>
@@ -358,7 +379,7 @@ namespace GoogleDriveStorage
             listRequest.Fields = "nextPageToken, files(id, name, mimeType, trashed)";
             listRequest.Q = $"'{(string.IsNullOrEmpty(folderparentid) ? "root" : folderparentid)}' in parents";
             // List files.
-            var lst = listRequest.Execute().Files;
+            var lst = ExecuteAllPages(listRequest);
 
             if (lst != null && lst.Count > 0)
             {
@@ -408,7 +429,11 @@ namespace GoogleDriveStorage
                 // Only the id is requested back, so Upload_ResponseReceived sees a File whose Name
                 // is typically null and prints only the suffix.
                 insert.Fields = "id";
-                insert.Upload();
+                var progress = insert.Upload();
+                if (progress.Status != UploadStatus.Completed)
+                {
+                    throw new IOException($"{fileInfo.Name} was not uploaded.", progress.Exception);
+                }
             }
             var file = insert.ResponseBody;
         }
@@ -539,7 +564,7 @@ namespace GoogleDriveStorage
             else
             {
                 // The whole file is buffered in memory before it is written. A failed download
-                // still reaches the write below and saves whatever bytes arrived.
+                // throws before the write, so nothing is saved.
                 var stream = new MemoryStream();
 
                 // Add a handler which will be notified on progress changes.
@@ -567,7 +592,11 @@ namespace GoogleDriveStorage
                             }
                     }
                 };
-                request.Download(stream);
+                var downloadProgress = request.DownloadWithStatus(stream);
+                if (downloadProgress.Status != DownloadStatus.Completed)
+                {
+                    throw new IOException($"{file.Name} was not downloaded.", downloadProgress.Exception);
+                }
                 string localpath = CombineWithinFolder(path, file.Name);
                 // CreateNew throws if the local file already exists, so downloading again into the
                 // same folder fails instead of overwriting.
