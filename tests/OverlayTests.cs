@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Threading;
 using IconOverlayHandler;
 using JalbeNix.Common;
 using SharpShell.Interop;
@@ -38,6 +39,33 @@ namespace Backend.Tests
             Assert.False(HasOverlay("pending.txt"));
             Assert.False(HasOverlay(Constants.MetadataFile));
             Assert.False(HasOverlay("sub"));
+        }
+
+        [Fact]
+        public void AListThatCannotBeOpenedHoldsNoLaterQueryUp()
+        {
+            Write("a.txt");
+            Helper.AddPendingFile(Path.Combine(_Folder, "pending.txt"));
+            var asked = new ManualResetEvent(false);
+            var done = new ManualResetEvent(false);
+            using (File.Open(Path.Combine(_Folder, Constants.MetadataFile), FileMode.Open, FileAccess.Read, FileShare.None))
+            {
+                // Explorer asks from many threads, which live on after their query.
+                new Thread(() => { HasOverlay("a.txt"); asked.Set(); done.WaitOne(); }) { IsBackground = true }.Start();
+                Assert.True(asked.WaitOne(5000));
+            }
+            try
+            {
+                bool overlay = false;
+                var later = new Thread(() => overlay = HasOverlay("a.txt")) { IsBackground = true };
+                later.Start();
+                Assert.True(later.Join(5000));
+                Assert.True(overlay);
+            }
+            finally
+            {
+                done.Set();
+            }
         }
 
         [Fact]

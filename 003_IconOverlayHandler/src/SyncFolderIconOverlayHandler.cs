@@ -40,7 +40,8 @@ namespace IconOverlayHandler
             try {
 
                 try {
-                    // Skip directories, folders with no list file, and the list file itself.
+                    // Skip directories, folders with no list file, the list file itself, and items whose
+                    // attributes can't be read.
                     if (!(!File.GetAttributes(path).HasFlag(FileAttributes.Directory) &&
                         File.Exists(metadataPath) && !metadataPath.Equals(path, StringComparison.CurrentCultureIgnoreCase)))
                         return false;
@@ -48,7 +49,7 @@ namespace IconOverlayHandler
                     // every exit path, including the early return.
                     File.SetAttributes(metadataPath, File.GetAttributes(metadataPath) & ~FileAttributes.Hidden);
                 } catch {
-
+                    return false;
                 }
 
                 List<string> result = new List<string>();
@@ -136,9 +137,17 @@ namespace IconOverlayHandler
                 FileAccess access = FileAccess.ReadWrite, FileShare sharing = FileShare.None)
             {
                 // The mutex is taken before the file is opened, and Dispose releases it after the
-                // stream is closed.
+                // stream is closed; a file that can't be opened releases it at once.
                 _access.WaitOne();
-                Fs = File.Open(path, mode, access, sharing);
+                try
+                {
+                    Fs = File.Open(path, mode, access, sharing);
+                }
+                catch
+                {
+                    _access.ReleaseMutex();
+                    throw;
+                }
             }
 
             /// <summary>
