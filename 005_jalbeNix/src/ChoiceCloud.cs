@@ -108,6 +108,7 @@ namespace jalbeNix
         {
           this.gestor.saveToken(Token, this.idClient, "OneDrive");
           this.btnOneDrive.Enabled = false;
+          this.lblOneDrive.Visible = true;
         }
       }
       catch(Exception ex)
@@ -147,7 +148,6 @@ namespace jalbeNix
       // The whole form stays disabled until OneDriveLoginComplete runs, so two logins cannot be
       // started at once.
       this.Enabled = false;
-      this.lblOneDrive.Visible = true;
     }
 
     private void button2_Click(object sender, EventArgs e)
