@@ -13,7 +13,7 @@ namespace Backend.Tests
     /// </summary>
     public sealed class StandIns : IDisposable
     {
-        public const string User = "sync@example.com", SecondUser = "second@example.com", Password = "secret";
+        public const string User = "sync@example.com", SecondUser = "second@example.com", ThirdUser = "third@example.com", Password = "secret";
         public const long DriveQuota = 1000000;
         public const string S3 = "http://127.0.0.1:58766";
         private readonly List<Process> _Processes = new List<Process>();
@@ -21,7 +21,7 @@ namespace Backend.Tests
         public StandIns()
         {
             string stubs = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(typeof(StandIns).Assembly.Location), "..", "..", "stubs"));
-            Start("python3", $"{stubs}/userservice_stub.py --port 58765 --user {User} --user {SecondUser} --password {Password}", 58765);
+            Start("python3", $"{stubs}/userservice_stub.py --port 58765 --user {User} --user {SecondUser} --user {ThirdUser} --password {Password}", 58765);
             Start("python3", $"{stubs}/drive_stub.py --port 58767 --quota {DriveQuota}", 58767);
             Process.Start(new ProcessStartInfo("bash", $"{stubs}/returning_drive_user.sh") { UseShellExecute = false }).WaitForExit();
             Start("moto_server", "-H 127.0.0.1 -p 58766", 58766);

@@ -22,8 +22,8 @@ namespace Backend.Tests
         /// </summary>
         public sealed class RunningService
         {
-            public readonly ConfigurationClass Synced, Scheduled, Refused, Moving;
-            public readonly FileClass SyncedFile, SyncedSubFile, ScheduledFile, RefusedFile;
+            public readonly ConfigurationClass Synced, Scheduled, Refused, Moving, Unscheduled;
+            public readonly FileClass SyncedFile, SyncedSubFile, ScheduledFile, RefusedFile, UnscheduledFile;
             private readonly gestorDB _Db = new gestorDB();
 
             public RunningService()
@@ -44,6 +44,8 @@ namespace Backend.Tests
                 Refused = Configure(Guid.NewGuid() + "@example.com", "wrong", "");
                 RefusedFile = PendingFile(Refused, "d.txt");
                 Moving = Configure(StandIns.SecondUser, StandIns.Password, "");
+                Unscheduled = Configure(StandIns.ThirdUser, StandIns.Password, "1111100;09:00 PM");
+                UnscheduledFile = PendingFile(Unscheduled, "f.txt");
                 new FolderSyncService.FolderSyncService().DebugStart();
             }
 
@@ -117,6 +119,16 @@ namespace Backend.Tests
             WaitFor(() => State(_Service.RefusedFile) != (int)FileStatus.Uploading);
             Thread.Sleep(1000);
             Assert.Equal((int)FileStatus.Uploading, State(_Service.ScheduledFile));
+        }
+
+        [Fact]
+        public void ARemovedScheduleUploadsWhatWaited()
+        {
+            WaitFor(() => State(_Service.RefusedFile) != (int)FileStatus.Uploading);
+            Assert.Equal((int)FileStatus.Uploading, State(_Service.UnscheduledFile));
+            _Service.Unscheduled.Schedule = "";
+            _Db.updateConfiguration(_Service.Unscheduled);
+            WaitFor(() => _Db.IsFileStatusComplete(_Service.UnscheduledFile.FullPath));
         }
 
         [Fact]

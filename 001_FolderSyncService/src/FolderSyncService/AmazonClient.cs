@@ -31,9 +31,9 @@ namespace FolderSyncService
         {
             try
             {
-                // A new S3 client and TransferUtility are built on every upload, so nothing is
-                // held open between files.
-                var fileTransferUtility = new TransferUtility(new AmazonS3Client(credentials.AwsAccessKey, credentials.AwsSecretKey, Amazon.RegionEndpoint.USEast1));
+                // A new S3 client and TransferUtility are built on every upload and disposed after
+                // it, so nothing is held open between files.
+                using var fileTransferUtility = new TransferUtility(credentials.AwsAccessKey, credentials.AwsSecretKey, Amazon.RegionEndpoint.USEast1);
                 string fileName = Path.GetFileName(filePath);
                 var uploadRequest =
                     new TransferUtilityUploadRequest
@@ -48,9 +48,10 @@ namespace FolderSyncService
             }
             catch (AmazonS3Exception ex)
             {
-                // S3 errors are only logged as a warning and the method returns normally, so the
-                // caller cannot tell an upload failed.
+                // S3 errors are logged as a warning and go on to the caller, which marks the file
+                // failed.
                 log.Instance.Warning("", ex.Message);
+                throw;
             }
         }
 
@@ -58,7 +59,7 @@ namespace FolderSyncService
         {
             try
             {
-                var fileTransferUtility = new TransferUtility(new AmazonS3Client(accessKey, secretKey, Amazon.RegionEndpoint.USEast1));
+                using var fileTransferUtility = new TransferUtility(accessKey, secretKey, Amazon.RegionEndpoint.USEast1);
                 var request = new TransferUtilityUploadDirectoryRequest
                 {
                     BucketName = _BucketName,
@@ -69,10 +70,10 @@ namespace FolderSyncService
                 fileTransferUtility.UploadDirectory(request);
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
-
+                log.Instance.Warning("", ex.Message);
+                throw;
             }
         }
 
@@ -126,8 +127,8 @@ namespace FolderSyncService
                         "Error occurred. Message:'{0}' when listing objects",
                         amazonS3Exception.Message);
                 }
+                throw;
             }
-            // Also returned after an S3 error, so false means either absent or not checked.
             return false;
         }
         public void DeteleteFile(string fileName, string accessKey, string secretKey)
@@ -144,8 +145,10 @@ namespace FolderSyncService
                     client.DeleteObject(request);
                 }
             }
-            catch (AmazonS3Exception)
+            catch (AmazonS3Exception ex)
             {
+                log.Instance.Warning("", ex.Message);
+                throw;
             }
         }
         /// <summary>

@@ -41,8 +41,9 @@ namespace FolderSyncService
                 for (int i = 0; i < jobOnDays.Length; i++)
                 {
                     int daysToAdd = 0;
-                    // Days flagged '0' still get an entry, set to 9:00 PM, so the map always holds
-                    // seven days once a schedule is set.
+                    // Days flagged '0' still get an entry, with no time (DateTime.MinValue), so the
+                    // map always holds seven days once a schedule is set; 9:00 PM only places them in
+                    // the week.
                     DateTime day = jobOnDays[i] == '0' ? DateTime.ParseExact("09:00 PM", "h:mm tt", null) : DateTime.ParseExact(hour, "h:mm tt", null);
                     switch (i)
                     {
@@ -75,7 +76,7 @@ namespace FolderSyncService
                     var scheduleTime = day.AddDays(daysToAdd);
                     // Keyed by the shifted date's weekday, so each index fills its own day and Add
                     // never sees a duplicate.
-                    scheduleByDay.Add(scheduleTime.DayOfWeek, scheduleTime);
+                    scheduleByDay.Add(scheduleTime.DayOfWeek, jobOnDays[i] == '0' ? DateTime.MinValue : scheduleTime);
                 }
             }
             else
@@ -142,7 +143,7 @@ namespace FolderSyncService
         /// <summary>
         /// Recursively records files under the directory: new files are inserted, files whose write
         /// time differs are updated, and both are added to the pending set. A missing directory is
-        /// skipped without error.
+        /// skipped without error, and one that can't be read is logged and left out.
         /// </summary>
         public static void CheckFiles(DirectoryInfo directory, int configId, gestorDB gestor)
         {
@@ -151,6 +152,7 @@ namespace FolderSyncService
                 return;
             }
 
+            try
             {
                 foreach (var file in directory.GetFiles())
                 {
@@ -198,6 +200,10 @@ namespace FolderSyncService
                 {
                     CheckFiles(folder, configId, gestor);
                 }
+            }
+            catch (Exception ex)
+            {
+                log.Instance.Warning("Folder Charge: ", ex.Message);
             }
         }
     }

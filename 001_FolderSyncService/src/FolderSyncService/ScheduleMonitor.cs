@@ -61,11 +61,15 @@ namespace FolderSyncService
         }
 
         /// <summary>
-        /// A null on either side counts as equal; otherwise the two maps must hold the same day and
+        /// A null counts as an empty schedule; otherwise the two maps must hold the same day and
         /// time pairs.
         /// </summary>
         public bool AreTheSame(Dictionary<DayOfWeek, DateTime> scheduleA, Dictionary<DayOfWeek, DateTime> scheduleB)
         {
+            if ((scheduleA == null) != (scheduleB == null))
+            {
+                return !(scheduleA ?? scheduleB).Any();
+            }
             if (scheduleA != null && scheduleB != null)
             {
                 if (scheduleA.Count != scheduleB.Count)
@@ -129,6 +133,8 @@ namespace FolderSyncService
                     // The queue is paused whenever a schedule gives a real wait, and left running
                     // when there is none.
                     _SyncFilesQueue.IsPaused = sleep != Infinite;
+                    // With no schedule left, what waited is uploaded at once.
+                    Hint();
                 }
                 else
                 {
@@ -156,12 +162,15 @@ namespace FolderSyncService
             var today = DateTime.Now;
             var day = today.DayOfWeek;
 
-            // Already gone for today
+            // Already gone for today, or no time today: the next day that has a time
             if (_Schedule[day] == DateTime.MinValue ||
                 today.TimeOfDay > _Schedule[day].TimeOfDay)
             {
-                // % 7 wraps Saturday (6) round to Sunday (0).
-                day = (DayOfWeek)(((int)day + 1) % 7);
+                do
+                {
+                    // % 7 wraps Saturday (6) round to Sunday (0).
+                    day = (DayOfWeek)(((int)day + 1) % 7);
+                } while (_Schedule[day] == DateTime.MinValue && day != today.DayOfWeek);
             }
 
             var timeOfDay = _Schedule[day];
@@ -169,9 +178,10 @@ namespace FolderSyncService
             // Determines next monitoring day
             var difference = (int)day - (int)today.DayOfWeek;
 
-            if (difference < 0)
+            if (difference < 0 || (difference == 0 && today.TimeOfDay > timeOfDay.TimeOfDay))
             {
-                // Example: today Saturday (6), target Sunday (0): -6 becomes 1 day ahead.
+                // Example: today Saturday (6), target Sunday (0): -6 becomes 1 day ahead. Today's
+                // day again, its time gone, is a week ahead.
                 difference = 7 + difference;
             }
 

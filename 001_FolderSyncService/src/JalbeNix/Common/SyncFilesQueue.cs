@@ -123,8 +123,8 @@ namespace JalbeNix.Common
                 Credentials credentials = new Credentials() { Bucketname = "machine", Uniquevalue = Guid.NewGuid().ToString() };
                 if (credentials.Bucketname != null)
                 {
-                    hh = new UploadManagementHandler.UploadManagementClass(_IdConfig);
-                    hh.uploadFile(item, _User);
+                    var upload = new UploadManagementHandler.UploadManagementClass(_IdConfig);
+                    upload.uploadFile(item, _User);
                     
                 }
                 else
