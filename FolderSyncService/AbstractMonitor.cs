@@ -11,12 +11,12 @@ namespace FolderSyncService
     public abstract class AbstractMonitor
     {
         private readonly int _Interval;
-        protected readonly ManualResetEvent _StopHanle;
+        protected readonly ManualResetEvent _StopHandle;
 
         protected AbstractMonitor(int interval)
         {
             _Interval = interval;
-            _StopHanle = new ManualResetEvent(initialState: false);
+            _StopHandle = new ManualResetEvent(initialState: false);
         }
 
         /// <summary>
@@ -24,7 +24,7 @@ namespace FolderSyncService
         /// </summary>
         public virtual void Start()
         {
-            while (!_StopHanle.WaitOne(_Interval))
+            while (!_StopHandle.WaitOne(_Interval))
             {
                 try
                 {
@@ -39,7 +39,7 @@ namespace FolderSyncService
 
         public virtual void Stop()
         {
-            _StopHanle.Set();
+            _StopHandle.Set();
         }
 
         public abstract void Hint();

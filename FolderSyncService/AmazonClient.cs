@@ -22,7 +22,7 @@ namespace FolderSyncService
         /// </summary>
         public AmazonClient(string bucketName, string accessKey, string secretKey)
         {
-            CkeckBucket(bucketName, accessKey, secretKey);
+            CheckBucket(bucketName, accessKey, secretKey);
             _BucketName = bucketName;
         }
 
@@ -42,7 +42,7 @@ namespace FolderSyncService
                         Key = string.Format("{0}{1}", credentials.Uniquevalue, fileName),
                         FilePath = filePath
                     };
-                uploadRequest.UploadProgressEvent += uploadRequest_UploadPartProgressEvent;
+                uploadRequest.UploadProgressEvent += uploadRequest_UploadProgressEvent;
                 fileTransferUtility.Upload(uploadRequest);
 
             }
@@ -77,7 +77,7 @@ namespace FolderSyncService
             }
         }
 
-        public bool FileExits(string fileName, string accessKey, string secretKey)
+        public bool FileExists(string fileName, string accessKey, string secretKey)
         {
             try
             {
@@ -102,7 +102,7 @@ namespace FolderSyncService
                         {
                             if (entry.Key == fileName)
                             {
-                                return true; // The file already exits
+                                return true; // The file already exists
                             }
                         }
                         // If the response is truncated, set the request ContinuationToken
@@ -131,7 +131,7 @@ namespace FolderSyncService
             }
             return false;
         }
-        public void DeteleteFile(string fileName, string accessKey, string secretKey)
+        public void DeleteFile(string fileName, string accessKey, string secretKey)
         {
             try
             {
@@ -154,7 +154,7 @@ namespace FolderSyncService
         /// <summary>
         /// Subscribed in UploadFile; the empty body means progress events are received and ignored.
         /// </summary>
-        private static void uploadRequest_UploadPartProgressEvent(object sender, UploadProgressArgs e)
+        private static void uploadRequest_UploadProgressEvent(object sender, UploadProgressArgs e)
         {
         }
 
@@ -162,7 +162,7 @@ namespace FolderSyncService
         /// PutBucket is sent every time; every S3 error, including an existing bucket or bad
         /// credentials, is caught and dropped, so this never throws for S3 errors.
         /// </summary>
-        public void CkeckBucket(string bucketName, string accessKey, string secretKey)
+        public void CheckBucket(string bucketName, string accessKey, string secretKey)
         {
 
             using (var client = new AmazonS3Client(accessKey, secretKey, Amazon.RegionEndpoint.USEast1))

@@ -170,7 +170,7 @@ namespace FolderSyncService
                         fileclass.LastSync = file.LastWriteTime.ToString();
                         fileclass.Owner = File.GetAccessControl(file.FullName).GetOwner(typeof(NTAccount)).ToString();
                         fileclass.Size = file.Length;
-                        fileclass.State = 0;
+                        fileclass.State = (int)FileStatus.Uploading;
                         fileclass.FullPath = file.FullName;
                         fileclass.idConfig = configId;
                         fileclass.Path = directory.FullName;

@@ -62,8 +62,8 @@ namespace FolderSyncService
                     file.Owner =
                         File.GetAccessControl(path).GetOwner(typeof(SecurityIdentifier)).Translate(
                             typeof(NTAccount)).ToString();
-                    file.Size = fileInfo.Length; ;
-                    file.State = 0;
+                    file.Size = fileInfo.Length;
+                    file.State = (int)FileStatus.Uploading;
                     file.FullPath = path;
                     file.idConfig = _configId;
                     file.initiateDate = fileInfo.CreationTime.ToString();
@@ -111,8 +111,7 @@ namespace FolderSyncService
 
             try
             {
-                string path = e.FullPath;
-                Helper.RemovePendingFile(path);
+                Helper.RemovePendingFile(e.FullPath);
                 _Gestordb.DeleteFile(e.FullPath);
 
             }
@@ -141,7 +140,6 @@ namespace FolderSyncService
                     file.LastSync = fileInfo.LastWriteTime.ToString();
                     file.Owner = File.GetAccessControl(path).GetOwner(typeof(NTAccount)).ToString();
                     file.Size = fileInfo.Length;
-                    // New files start in the Uploading state, while changed files get state 0.
                     file.State = (int)FileStatus.Uploading;
                     file.FullPath = path;
                     file.initiateDate = fileInfo.CreationTime.ToString();

@@ -34,7 +34,7 @@ namespace FolderSyncService
 
         private void Init(sqlLite.ConfigurationClass config, Dictionary<DayOfWeek, DateTime> schedule)
         {
-            int id = int.Parse(config.ID.ToString());
+            int id = config.ID;
 
             _FolderMonitoring = new FolderMonitoring(config.Path,
                 id,
@@ -117,7 +117,7 @@ namespace FolderSyncService
             {
                 var result = WaitHandle.WaitAny(new WaitHandle[]
                                                 {
-                                                    _StopHanle,
+                                                    _StopHandle,
                                                     _ConfigureHandle
                                                 }, sleep);
                 if (result == 0)

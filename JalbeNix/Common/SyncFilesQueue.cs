@@ -41,8 +41,6 @@ namespace JalbeNix.Common
 			}
 		}
 
-        UploadManagementClass hh = new UploadManagementClass();
-
 		public SyncFilesQueue(int poolSize,
 							  int idConfig,string user)
 		{
