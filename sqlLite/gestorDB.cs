@@ -188,7 +188,7 @@ namespace sqlLite
 
             try
             {
-                string stm = string.Format("select * from FilesIni where idConfiguration = {0} and StateF={1} order by lastModified desc", idConfiguration, 0);
+                string stm = string.Format("select * from FilesIni where idConfiguration = {0} and StateF={1} order by lastModified desc", idConfiguration, (int)FileStatus.Uploading);
 
                 using (SQLConnection sql_con = new SQLConnection())
                 {
@@ -359,7 +359,7 @@ namespace sqlLite
                     if (reader.Read())
                     {
                         string status = reader["StateF"].ToString();
-                        return status == 1.ToString();
+                        return status == ((int)FileStatus.Uploaded).ToString();
                     }
                 }
             }
@@ -440,11 +440,11 @@ namespace sqlLite
         /// <summary>
         /// Esta funcion es usada para borrar el archivo de la base de datos
         /// </summary>
-        /// <param name="Fullpath"></param>
-        public void DeleteFile(string Fullpath)
+        /// <param name="fullPath"></param>
+        public void DeleteFile(string fullPath)
         {
             try {
-                string stm = String.Format("delete from FilesIni where FullPath='{0}'", Escape(Fullpath));
+                string stm = String.Format("delete from FilesIni where FullPath='{0}'", Escape(fullPath));
                 using (SQLConnection sql_con = new SQLConnection())
                 {
                     sql_con.ExecuteNonQuery(stm);
@@ -462,13 +462,12 @@ namespace sqlLite
 
 
 
-        public bool exisSchedule(string localSchedule)
+        public bool exisSchedule(string idConfig)
         {
-            ConfigurationClass config = new ConfigurationClass();
             bool res = false;
             try
             {
-                string stm = string.Format("select * from Schedule where idConfig = '{0}'", Escape(localSchedule));
+                string stm = string.Format("select * from Schedule where idConfig = '{0}'", Escape(idConfig));
 
                 using (SQLConnection sql_con = new SQLConnection())
                 {
@@ -552,9 +551,7 @@ namespace sqlLite
 
         public List<string> getDefaultConfiguration()
         {
-            ConfigurationClass config = new ConfigurationClass();
             List<string> res = new List<string>();
-            bool result = false;
             try
             {
                 string stm = "select ID from Configuration where UserC = 'installation'";
@@ -576,11 +573,11 @@ namespace sqlLite
             return res;
         }
 
-        public void deleteConfig(string p)
+        public void deleteConfig(string id)
         {
             try
             {
-                string stm = string.Format("delete from Configuration where ID='{0}'", Escape(p));
+                string stm = string.Format("delete from Configuration where ID='{0}'", Escape(id));
 
                 using (SQLConnection sql_con = new SQLConnection())
                 {
@@ -597,12 +594,12 @@ namespace sqlLite
             
         }
 
-        public void updateConfiguration(string p, string user, string password, string idElement)
+        public void updateConfiguration(string id, string user, string password, string idElement)
         {
 
             try
             {
-                string stm = string.Format("UPDATE Configuration Set UserC='{0}', Password='{1}', IdElement='{2}' where ID='{3}';", Escape(user), Escape(password), Escape(idElement), Escape(p));
+                string stm = string.Format("UPDATE Configuration Set UserC='{0}', Password='{1}', IdElement='{2}' where ID='{3}';", Escape(user), Escape(password), Escape(idElement), Escape(id));
 
                 using (SQLConnection sql_con = new SQLConnection())
                 {
@@ -618,13 +615,13 @@ namespace sqlLite
             }
         }
 
-        public Dictionary<string, string> getClouds(int p)
+        public Dictionary<string, string> getClouds(int idConfig)
         {
             Dictionary<string, string> cloudaccounts = new Dictionary<string, string>();
             
             try
             {
-                string stm = string.Format("select * from accountsTokens where idConfig='{0}'",p);
+                string stm = string.Format("select * from accountsTokens where idConfig='{0}'",idConfig);
 
                 using (SQLConnection sql_con = new SQLConnection())
                 {
@@ -818,8 +815,7 @@ namespace sqlLite
         public int getIdConfig(ConfigurationClass userConfiguration)
         {
             
-            List<FileClass> list = new List<FileClass>();
-            ConfigurationClass file = null;
+            ConfigurationClass config = null;
             
             try
             {
@@ -830,16 +826,16 @@ namespace sqlLite
                 SQLiteDataReader reader = sql_con.ExecuteReader(stm);
                 while (reader.Read())
                 {
-                    file = new ConfigurationClass();
-                    file.ID = Convert.ToInt32(reader["ID"].ToString());
-                    file.Path = reader.GetString(1);
-                    file.User = reader.GetString(2);
-                    file.UploadDate = reader.GetString(3);
-                    file.Schedule = reader.GetString(4);
-                    file.Plan = reader.GetString(5);
-                    file.TypeOfSync = reader.GetInt32(6);
-                    file.IdElement = reader.GetInt32(7);
-                    file.password = reader.GetString(8);
+                    config = new ConfigurationClass();
+                    config.ID = Convert.ToInt32(reader["ID"].ToString());
+                    config.Path = reader.GetString(1);
+                    config.User = reader.GetString(2);
+                    config.UploadDate = reader.GetString(3);
+                    config.Schedule = reader.GetString(4);
+                    config.Plan = reader.GetString(5);
+                    config.TypeOfSync = reader.GetInt32(6);
+                    config.IdElement = reader.GetInt32(7);
+                    config.password = reader.GetString(8);
                 }
             }
             }
@@ -848,14 +844,14 @@ namespace sqlLite
                 
             }
             
-            return file == null ? 0 : file.ID;
+            return config == null ? 0 : config.ID;
         }
 
         public List<ConfigurationClass> getIdConfigsForFiles(int idConfig)
         {
 
             List<ConfigurationClass> list = new List<ConfigurationClass>();
-            ConfigurationClass file = null;
+            ConfigurationClass config = null;
 
             try
             {
@@ -866,17 +862,17 @@ namespace sqlLite
                     SQLiteDataReader reader = sql_con.ExecuteReader(stm);
                     while (reader.Read())
                     {
-                        file = new ConfigurationClass();
-                        file.ID = Convert.ToInt32(reader["ID"].ToString());
-                        file.Path = reader.GetString(1);
-                        file.User = reader.GetString(2);
-                        file.UploadDate = reader.GetString(3);
-                        file.Schedule = reader.GetString(4);
-                        file.Plan = reader.GetString(5);
-                        file.TypeOfSync = reader.GetInt32(6);
-                        file.IdElement = reader.GetInt32(7);
-                        file.password = reader.GetString(8);
-                        list.Add(file);
+                        config = new ConfigurationClass();
+                        config.ID = Convert.ToInt32(reader["ID"].ToString());
+                        config.Path = reader.GetString(1);
+                        config.User = reader.GetString(2);
+                        config.UploadDate = reader.GetString(3);
+                        config.Schedule = reader.GetString(4);
+                        config.Plan = reader.GetString(5);
+                        config.TypeOfSync = reader.GetInt32(6);
+                        config.IdElement = reader.GetInt32(7);
+                        config.password = reader.GetString(8);
+                        list.Add(config);
                     }
                 }
             }
@@ -967,7 +963,7 @@ namespace sqlLite
         public List<SyncFolderCloud> getCloudsFolderSetting(string user)
         {
             List<SyncFolderCloud> list = new List<SyncFolderCloud>();
-            SyncFolderCloud accountT = new SyncFolderCloud();
+            SyncFolderCloud accountT;
 
             try
             {
@@ -994,11 +990,11 @@ namespace sqlLite
             return list;
         }
 
-        public void deleteConfigToken(object p1, object p2)
+        public void deleteConfigToken(object idConfig, object idToken)
         {
             try
             {
-                string stm = string.Format("delete from accountsTokens where id='{0}' and idConfig = '{1}'", Escape(p2), Escape(p1));
+                string stm = string.Format("delete from accountsTokens where id='{0}' and idConfig = '{1}'", Escape(idToken), Escape(idConfig));
 
                 using (SQLConnection sql_con = new SQLConnection())
                 {

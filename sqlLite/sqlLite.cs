@@ -16,15 +16,15 @@ namespace sqlLite
         /// {0} is filled with the assembly's directory, so the database file always sits beside the
         /// program rather than in the working directory.
         /// </summary>
-        private static readonly string ConnectionString = ("Data Source={0}\\UCloud.sqlite; Version=3;Pooling=True;Max Pool Size=10;");
+        private static readonly string ConnectionString = "Data Source={0}\\UCloud.sqlite; Version=3;Pooling=True;Max Pool Size=10;";
 
         private readonly SQLiteConnection _SQLConnection;
         private SQLiteCommand _SQLCommand;
         private SQLiteDataReader _SQLReader;
         public SQLConnection()
         {
-            var _p = Path.GetDirectoryName(Assembly.GetAssembly(typeof(SQLConnection)).Location);
-            _SQLConnection = new SQLiteConnection(string.Format(ConnectionString, _p));
+            var assemblyFolder = Path.GetDirectoryName(Assembly.GetAssembly(typeof(SQLConnection)).Location);
+            _SQLConnection = new SQLiteConnection(string.Format(ConnectionString, assemblyFolder));
             _SQLConnection.Open();
             CreateSchema();
         }
@@ -117,15 +117,15 @@ namespace sqlLite
     /// Links a synced local folder path to its cloud account id, cloud name and configuration id.
     /// </summary>
     public class SyncFolderCloud {
-        private int syncID;
-        public int configID { get { return this.syncID; } set { this.syncID = value; } }
-        private int clouIDid;
-        private string cloudDir;
-        private string cloudnames;
-        public int cloudID { get { return this.clouIDid; } set { this.clouIDid = value; } }
+        private int _configID;
+        public int configID { get { return this._configID; } set { this._configID = value; } }
+        private int _cloudID;
+        private string _path;
+        private string _cloudName;
+        public int cloudID { get { return this._cloudID; } set { this._cloudID = value; } }
         
-        public string path { get { return this.cloudDir; } set { this.cloudDir = value; } }
-        public string cloudName { get { return this.cloudnames; } set { this.cloudnames = value; } }
+        public string path { get { return this._path; } set { this._path = value; } }
+        public string cloudName { get { return this._cloudName; } set { this._cloudName = value; } }
 
         public SyncFolderCloud()
         {           
