@@ -435,7 +435,6 @@ namespace GoogleDriveStorage
                     throw new IOException($"{fileInfo.Name} was not uploaded.", progress.Exception);
                 }
             }
-            var file = insert.ResponseBody;
         }
 
         /// <summary>

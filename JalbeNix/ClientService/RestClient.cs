@@ -46,10 +46,10 @@ namespace JalbeNix.ClientService
             }
             try
             {
-                Credentials[] CredentialResult = JsonConvert.DeserializeObject<Credentials[]>(data);
-                if (CredentialResult.Length > 0)
+                Credentials[] credentialResult = JsonConvert.DeserializeObject<Credentials[]>(data);
+                if (credentialResult.Length > 0)
                 {
-                    return CredentialResult[0];
+                    return credentialResult[0];
                 }
             }
             catch (Exception ex) {
@@ -79,14 +79,9 @@ namespace JalbeNix.ClientService
 
         public static string SaveData(FileClass item, string user, string fileUniqueName, string cloudName)
         {
-            string data = string.Empty;
             gestorDB db = new gestorDB();
             ConfigurationClass config = db.readConfiguration(user);
-            using (WebClient w = new WebClient())
-            {
-                var values = ConvertToJson(item,fileUniqueName, config.IdElement,user);
-                return values;
-            }
+            return ConvertToJson(item,fileUniqueName, config.IdElement,user);
         }
         /// <summary>
         /// Convierte un elemento a JSON para despues postearlo a pelvovel
