@@ -23,17 +23,16 @@ namespace jalbeNix
       get => this.clientId;
       set => this.clientId = value;
     }
-    AzureBlobClient AzureClient
-        = new AzureBlobClient("");
+    AzureBlobClient azureClient = new AzureBlobClient("");
 
     private void btnDropBox_Click(object sender, EventArgs e)
     {
-      dbclass dClient = new dbclass();
-      dClient.GetAccessToken();
+      dbclass dropBoxClient = new dbclass();
+      dropBoxClient.GetAccessToken();
 
       // The name "DropBox" must match the case in setButtonsEnable, or the link will not show on
       // the next load.
-      gestor.saveToken(dClient.AccessToken, this.idClient, "DropBox");
+      gestor.saveToken(dropBoxClient.AccessToken, this.idClient, "DropBox");
       this.btnDropBox.Enabled = false;
       this.lblDropBox.Visible = true;
     }
@@ -53,36 +52,32 @@ namespace jalbeNix
     /// <summary>
     /// Keys must match the provider names passed to saveToken. Unknown or null keys are ignored.
     /// </summary>
-    private void setButtonsEnable(KeyValuePair<string, string> clouds)
+    private void setButtonsEnable(KeyValuePair<string, string> cloud)
     {
-      string key;
-      if ((key = clouds.Key) != null)
+      switch (cloud.Key)
       {
-        switch (key)
-        {
-          case "DropBox":
-            this.btnDropBox.Enabled = false;
-            this.lblDropBox.Visible = true;
-            return;
-          case "GoogleDrive":
-            this.btnGoogleDrive.Enabled = false;
-            this.lblGoogleDrive.Visible = true;
-            return;
-          case "S3":
-            this.btnAmazon.Enabled = false;
-            this.lblAmazon.Visible = true;
-            return;
-          case "Azure":
-            this.btnAzure.Enabled = false;
-            this.lblAzure.Visible = true;
-            return;
-          case "OneDrive":
-            this.btnOneDrive.Enabled = false;
-            this.lblOneDrive.Visible = true;
-            return;
-          default:
-            break;
-        }
+        case "DropBox":
+          this.btnDropBox.Enabled = false;
+          this.lblDropBox.Visible = true;
+          return;
+        case "GoogleDrive":
+          this.btnGoogleDrive.Enabled = false;
+          this.lblGoogleDrive.Visible = true;
+          return;
+        case "S3":
+          this.btnAmazon.Enabled = false;
+          this.lblAmazon.Visible = true;
+          return;
+        case "Azure":
+          this.btnAzure.Enabled = false;
+          this.lblAzure.Visible = true;
+          return;
+        case "OneDrive":
+          this.btnOneDrive.Enabled = false;
+          this.lblOneDrive.Visible = true;
+          return;
+        default:
+          break;
       }
     }
 
@@ -100,13 +95,13 @@ namespace jalbeNix
     private void OneDriveLoginComplete(object sender, EventArgs e)
     {
       var credential = sender as OneDriveStorage.OneDriveStClient;
-      string Token;
+      string token;
       try
       {
-        Token = credential.Token;
-        if (!string.IsNullOrEmpty(Token))
+        token = credential.Token;
+        if (!string.IsNullOrEmpty(token))
         {
-          this.gestor.saveToken(Token, this.idClient, "OneDrive");
+          this.gestor.saveToken(token, this.idClient, "OneDrive");
           this.btnOneDrive.Enabled = false;
           this.lblOneDrive.Visible = true;
         }
@@ -125,8 +120,8 @@ namespace jalbeNix
 
     private void btnAzure_Click(object sender, EventArgs e)
     {
-      AzureClient.GetAccessToken(this);
-      gestor.saveToken(AzureClient.getToken(), this.idClient, "Azure");
+      azureClient.GetAccessToken(this);
+      gestor.saveToken(azureClient.getToken(), this.idClient, "Azure");
       this.btnAzure.Enabled = false;
       this.lblAzure.Visible = true;
     }
@@ -141,10 +136,9 @@ namespace jalbeNix
 
     private void btnOneDrive_Click(object sender, EventArgs e)
     {
-      OneDriveStorage.OneDriveStClient OneDriveClient
-       = new OneDriveStorage.OneDriveStClient();
-      var Token = OneDriveClient.getToken();
-      OneDriveClient.LoginComplete += OneDriveLoginComplete;
+      OneDriveStorage.OneDriveStClient oneDriveClient = new OneDriveStorage.OneDriveStClient();
+      oneDriveClient.getToken();
+      oneDriveClient.LoginComplete += OneDriveLoginComplete;
       // The whole form stays disabled until OneDriveLoginComplete runs, so two logins cannot be
       // started at once.
       this.Enabled = false;
