@@ -64,7 +64,7 @@ namespace IconOverlayHandler
                         // If Deserialize throws, result stays the empty list and the mark is
                         // shown. If the data is some other allowed type, the cast yields null, and
                         // the outer catch turns the resulting exception into "no overlay".
-                        result = (bf.Deserialize(access.Fs)) as List<string>;
+                        result = bf.Deserialize(access.Fs) as List<string>;
 
                     } catch {
 
