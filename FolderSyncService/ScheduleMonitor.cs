@@ -34,12 +34,10 @@ namespace FolderSyncService
 
         private void Init(sqlLite.ConfigurationClass config, Dictionary<DayOfWeek, DateTime> schedule)
         {
-            int id = config.ID;
-
             _FolderMonitoring = new FolderMonitoring(config.Path,
-                id,
+                config.ID,
                 this);
-            _SyncFilesQueue = new SyncFilesQueue(1, id, config.User);
+            _SyncFilesQueue = new SyncFilesQueue(1, config.ID, config.User);
             _MonitoringPath = config.Path;
             _Schedule = schedule;
         }
