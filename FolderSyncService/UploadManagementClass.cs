@@ -16,10 +16,6 @@ namespace UploadManagementHandler
     {
         private readonly int _IdConfig;
 
-        public UploadManagementClass()
-        {
-        }
-
         public UploadManagementClass(int idConfig)
         {
             _IdConfig = idConfig;
